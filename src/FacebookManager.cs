@@ -364,6 +364,9 @@ public class FacebookManager : Singleton<FacebookManager>
                 OnLoadFriends(FriendInvitableList.ConvertAll(x => (SocialFriend)x));
                 OnLoadFriends = null;
             }
+
+            // Each friend's Picture is filled in place by the download that follows.
+            StartCoroutine(DownloadFriendPictures(FriendInvitableList, null));
         }
 
         Debug.Log("FB: Invitable Friends are Loaded!");
@@ -478,7 +481,7 @@ public class FacebookManager : Singleton<FacebookManager>
 
             // The invited friend is saved to PlayerPrefs at once, so they stay hidden from the
             // invitable list across restarts.
-            SaveWaitingInviteFriend(friend.Id);
+            SaveWaitingInviteFriend(friend.Name);
 
             if (callback != null)
                 callback(true, string.Empty);
