@@ -4,15 +4,12 @@ using System;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         private static readonly byte[] s_PngSignature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
+        public int width { get; private set; }
+        public int height { get; private set; }
 
         public Texture2D(int width, int height)
         {
@@ -38,12 +35,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return new Sprite { rect = rect };
         }
     }
 
