@@ -522,7 +522,7 @@ public class FacebookManager : Singleton<FacebookManager>
         if (string.IsNullOrEmpty(result.Error))
         {
             // The list is rebuilt on each successful response. On error the previous list is kept.
-            FriendAppList.Clear();
+            ClearFriendList(FriendAppList);
 
             // Every entry must have id, name and picture.data.url. A missing key throws and ends
             // the handler before OnGetAppFriends fires.
@@ -574,8 +574,9 @@ public class FacebookManager : Singleton<FacebookManager>
         if (FriendAppList.Count == 0)
             yield break;
 
-        foreach (FBSocialFriend friend in FriendAppList)
+        for (int i = 0; i < FriendAppList.Count; i++)
         {
+            FBSocialFriend friend = FriendAppList[i];
             // Friends that already have a picture are skipped, so repeated loads don't download
             // again. Downloads run one at a time.
             if (friend.Picture != null)
@@ -674,6 +675,8 @@ public class FacebookManager : Singleton<FacebookManager>
                     GetUserInfoRequest();
                     AnalyticsManager.Instance.EventFire(new SocialOnLoginEvent { Network = SocialOnLoginEvent.eSocialType.FACEBOOK });
                 }
+                else if (callback != null)
+                    callback(false, !string.IsNullOrEmpty(result.Error) ? result.Error : result.RawResult);
             });
         }
         else
@@ -914,10 +917,10 @@ public class FacebookManager : Singleton<FacebookManager>
 
         for (int i = 0; i < m_LastRequestedScores.Count; i++)
         {
-            if (m_LastRequestedScores[i].Picture != null)
+            if (m_LastRequestedScores[i].Picture != null && m_LastRequestedScores[i].Picture != UserPicture && !FriendAppList.Exists(x => x.Picture == m_LastRequestedScores[i].Picture))
             {
                 // These sprites are the same objects held by FriendAppList and UserPicture, so
-                // destroying them here destroys them there too.
+                // only those that neither holds any more are destroyed here.
                 GameObject.Destroy(m_LastRequestedScores[i].Picture);
             }
         }

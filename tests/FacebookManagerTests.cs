@@ -145,6 +145,18 @@ public class FacebookManagerTests : SceneTest
     }
 
     [Fact]
+    public void SharePost_PublishLoginCancelled_AnswersFalse()
+    {
+        SignIn();
+        Account.Current.AcceptDialogs = false;
+        bool? shared = null;
+
+        FacebookManager.Instance.SharePost(false, "Big win", (s, m) => shared = s);
+
+        Assert.False(shared);
+    }
+
+    [Fact]
     public void GetScores_GivesFriendsAndMarkedPlayerInOrder()
     {
         FacebookManager facebook = SignIn();
@@ -197,7 +209,7 @@ public class FacebookManagerTests : SceneTest
     }
 
     [Fact]
-    public void ResetScore_EmptiesTableAndReleasesPictures()
+    public void ResetScore_EmptiesTableAndKeepsPicturesStillShown()
     {
         FacebookManager facebook = SignIn();
         facebook.GetScores(null);
@@ -205,7 +217,8 @@ public class FacebookManagerTests : SceneTest
         facebook.ResetScore();
 
         Assert.Empty(facebook.LastRequestedScores);
-        Assert.True(facebook.FriendAppList[0].Picture == null);
+        Assert.True(facebook.FriendAppList[0].Picture != null);
+        Assert.True(facebook.UserPicture != null);
     }
 
     [Fact]
