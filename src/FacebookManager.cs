@@ -629,22 +629,22 @@ public class FacebookManager : Singleton<FacebookManager>
         FriendWaitedInviteList = savedData.Split(new char[] { ',' }).ToList();
     }
 
-    private void SaveWaitingInviteFriend(string userId)
+    private void SaveWaitingInviteFriend(string userName)
     {
-        Debug.Log("Save friend: " + userId);
+        Debug.Log("Save friend: " + userName);
 
-        FriendWaitedInviteList.Add(userId);
+        FriendWaitedInviteList.Add(userName);
         // The whole list is rewritten on each change. PlayerPrefs.Save is not called, so the write
         // reaches disk at Unity's usual save point.
         PlayerPrefs.SetString(PREFS_KEY_FB_WAITED_INVITE_FRIENDS, string.Join(",", FriendWaitedInviteList.ToArray()));
     }
 
-    private void RemoveWaitingInviteFriend(string userId)
+    private void RemoveWaitingInviteFriend(string userName)
     {
-        if (!FriendWaitedInviteList.Contains(userId))
+        if (!FriendWaitedInviteList.Contains(userName))
             return;
 
-        FriendWaitedInviteList.Remove(userId);
+        FriendWaitedInviteList.Remove(userName);
         PlayerPrefs.SetString(PREFS_KEY_FB_WAITED_INVITE_FRIENDS, string.Join(",", FriendWaitedInviteList.ToArray()));
     }
 
