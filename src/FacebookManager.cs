@@ -252,12 +252,12 @@ public class FacebookManager : Singleton<FacebookManager>
 
         // This assumes the result is a dictionary. A missing or null name leaves the previous
         // UserName.
-        var dict = (Dictionary<string, object>)result.ResultDictionary;
+        var dict = result.ResultDictionary;
 
-        object thisProp = null;
-        if (dict.TryGetValue("name", out thisProp) && thisProp != null)
+        object name = null;
+        if (dict.TryGetValue("name", out name) && name != null)
         {
-            UserName = (string)thisProp;
+            UserName = (string)name;
         }
 
         // The picture request is not awaited. The login callback and OnLogin fire before it
@@ -489,11 +489,11 @@ public class FacebookManager : Singleton<FacebookManager>
         else
         {
             bool cancelled = false;
-            object thisProp;
-            if (result.ResultDictionary.TryGetValue("cancelled", out thisProp))
+            object cancelledValue;
+            if (result.ResultDictionary.TryGetValue("cancelled", out cancelledValue))
             {
                 // This assumes the SDK reports "cancelled" as a bool.
-                cancelled = (bool)thisProp;
+                cancelled = (bool)cancelledValue;
             }
 
             // An empty message means the request failed without a cancel flag.
@@ -750,7 +750,6 @@ public class FacebookManager : Singleton<FacebookManager>
     {
         Debug.Log("FACEBOOK: Share Post!");
 
-        string thisCaption = message;
         string title = Localizator.Get("fb_share_post_title");
         string caption = Localizator.Get("fb_share_post_caption");
         string storedev_url = Singleton<ProjectData>.Instance.GarlevanData.StoreDevURL;
@@ -760,7 +759,7 @@ public class FacebookManager : Singleton<FacebookManager>
         FB.ShareLink(
             new Uri(storedev_url),
             title,
-            thisCaption,
+            message,
             new Uri(imageURL), (result) =>
             {
                 if (result == null)
